@@ -4,8 +4,6 @@ namespace TheMandler {
     public class MandelBrot {
         double left, right, top, bottom;
         float completion;
-        int resolutionSize;
-        double resolution;
         int resolutionSizeX;
         double resolutionX;
         int resolutionSizeY;

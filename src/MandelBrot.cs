@@ -134,19 +134,16 @@ namespace TheMandler {
                             // Completion rises after each cell. On a 100x100 grid it reads 0.25
                             // after 2500 cells.
                             completion = (float)(finished / maxCount);
-                            var mx = startXX;
-                            var my = startXX;
-
-                            var cre = startYY;
-                            var cim = startYY;
+                            var zRe = startXX;
+                            var zIm = startYY;
                             double val = 0;
                             var maxValue = 1000.0;
                             // Iterates z = z*z + c, where c is (startXX, startYY). It stops once
                             // |z|^2 reaches 4 or after 300 steps.
-                            while (mx * mx + cre * cre < 4 && val < 300) {
-                                double temp = mx * mx - cre * cre + my;
-                                cre = 2 * mx * cre + cim;
-                                mx = temp;
+                            while (zRe * zRe + zIm * zIm < 4 && val < 300) {
+                                double temp = zRe * zRe - zIm * zIm + startXX;
+                                zIm = 2 * zRe * zIm + startYY;
+                                zRe = temp;
 
                                 val++;
                             }

@@ -62,8 +62,7 @@ namespace TheMandler {
             int Y = (int)yy;
             ConstrainValueX(ref X);
             ConstrainValueY(ref Y);
-            var z = values[X][Y];
-            return z;
+            return values[X][Y];
         }
 
         public double Bottom {
